@@ -135,6 +135,8 @@ namespace Microsoft.SharePoint.Utilities
         {
             HttpResponse response = HttpContext.Current.Response;
             response.StatusCode = 403;
+            // Under Mono a page that catches the end of the response still renders: send none of it.
+            response.SuppressContent = true;
             response.End();
         }
     }
