@@ -51,8 +51,8 @@ namespace SPEventReceiverListing
         {
             SPWeb web = new SPWeb();
             SPList list = new SPList { Title = "Tasks", EffectiveBasePermissions = SPBasePermissions.ManageLists };
-            list.EventReceivers.Add(new SPEventReceiverDefinition { Id = new Guid("aaaaaaaa-0000-0000-0000-000000000001"), Type = SPEventReceiverType.ItemAdding, Name = "TaskValidator", Class = "Contoso.Receivers.TaskValidator", Assembly = "Contoso.Receivers, Version=1.0.0.0", SequenceNumber = 10000, Synchronization = SPEventReceiverSynchronization.Synchronous, Data = "strict" });
-            list.EventReceivers.Add(new SPEventReceiverDefinition { Id = new Guid("aaaaaaaa-0000-0000-0000-000000000002"), Type = SPEventReceiverType.ItemUpdated, Name = "TaskNotifier", Class = "Contoso.Receivers.TaskNotifier", Assembly = "Contoso.Receivers, Version=1.0.0.0", SequenceNumber = 9, Synchronization = SPEventReceiverSynchronization.Asynchronous });
+            list.EventReceivers.Add(new SPEventReceiverDefinition { Id = new Guid("aaaaaaaa-0000-0000-0000-000000000001"), Type = SPEventReceiverType.ItemAdding, Name = "TaskValidator", Class = "Tasks.Receivers.TaskValidator", Assembly = "Tasks.Receivers, Version=1.0.0.0", SequenceNumber = 10000, Synchronization = SPEventReceiverSynchronization.Synchronous, Data = "strict" });
+            list.EventReceivers.Add(new SPEventReceiverDefinition { Id = new Guid("aaaaaaaa-0000-0000-0000-000000000002"), Type = SPEventReceiverType.ItemUpdated, Name = "TaskNotifier", Class = "Tasks.Receivers.TaskNotifier", Assembly = "Tasks.Receivers, Version=1.0.0.0", SequenceNumber = 9, Synchronization = SPEventReceiverSynchronization.Asynchronous });
             web.Lists[new Guid("11111111-1111-1111-1111-111111111111")] = list;
             web.Lists[new Guid("22222222-2222-2222-2222-222222222222")] = new SPList { Title = "Documents", EffectiveBasePermissions = SPBasePermissions.ManageLists };
             web.Lists[new Guid("33333333-3333-3333-3333-333333333333")] = new SPList { Title = "Payroll" };
