@@ -43,6 +43,8 @@ namespace SPEventReceiverListing.Layouts.SPEventReceiversListing
 
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
+
             try
             {
                 lblPageTitle.Text = GetResourceValue("PageTitle");
@@ -69,7 +71,7 @@ namespace SPEventReceiverListing.Layouts.SPEventReceiversListing
                 // on this particular list.
                 if (spList != null && spList.DoesUserHavePermissions(SPBasePermissions.ManageLists))
                 {
-                    lblPageTitleInTitleArea.Text = string.Format(GetResourceValue("PageTitleInTitleArea"), spList.Title);
+                    lblPageTitleInTitleArea.Text = string.Format(GetResourceValue("PageTitleInTitleArea"), System.Web.HttpUtility.HtmlEncode(spList.Title));
 
                     // Columns must exist before rows are filled, because the row indexers look
                     // them up by these names.
@@ -177,7 +179,7 @@ namespace SPEventReceiverListing.Layouts.SPEventReceiversListing
                 {
                     // MsgTotalEvents is formatted with the list title as {0} and the receiver
                     // count as {1}.
-                    lblCount.Text = string.Format(GetResourceValue("MsgTotalEvents"),spList.Title, spEventReceiverDefinitionColIndex);
+                    lblCount.Text = string.Format(GetResourceValue("MsgTotalEvents"),System.Web.HttpUtility.HtmlEncode(spList.Title), spEventReceiverDefinitionColIndex);
                     
                     DataRow drEventDataRow = null;
 
@@ -210,7 +212,7 @@ namespace SPEventReceiverListing.Layouts.SPEventReceiversListing
                 }
                 else
                 {
-                    lblCount.Text = string.Format(GetResourceValue("MsgNoEvent"), spList.Title);
+                    lblCount.Text = string.Format(GetResourceValue("MsgNoEvent"), System.Web.HttpUtility.HtmlEncode(spList.Title));
                 }
 
             }

@@ -25,7 +25,7 @@ namespace SPEventReceiverListing
         [Fact]
         public void ListsEveryReceiverOfTheList()
         {
-            SPList list = new SPList { Title = "Tasks", EffectiveBasePermissions = SPBasePermissions.ManageLists };
+            SPList list = new SPList { Title = "R&D Tasks", EffectiveBasePermissions = SPBasePermissions.ManageLists };
             list.EventReceivers.Add(new SPEventReceiverDefinition { Id = new Guid("aaaaaaaa-0000-0000-0000-000000000001"), Type = SPEventReceiverType.ItemAdding, Name = "Validator", Class = "Receivers.Validator", Assembly = "Receivers", SequenceNumber = 10000, Synchronization = SPEventReceiverSynchronization.Synchronous, Data = "strict" });
             list.EventReceivers.Add(new SPEventReceiverDefinition { Id = new Guid("aaaaaaaa-0000-0000-0000-000000000002"), Type = SPEventReceiverType.ItemUpdated, Name = "Notifier", Class = "Receivers.Notifier", Assembly = "Receivers", SequenceNumber = 9, Synchronization = SPEventReceiverSynchronization.Asynchronous });
 
@@ -33,8 +33,8 @@ namespace SPEventReceiverListing
 
             Assert.StartsWith("200 OK", page);
             Assert.Contains("<title>Event Receivers</title>", page);
-            Assert.Contains("<h1>Event receivers of Tasks</h1>", page);
-            Assert.Contains("The list Tasks has 2 event receivers.", page);
+            Assert.Contains("<h1>Event receivers of R&amp;D Tasks</h1>", page);
+            Assert.Contains("The list R&amp;D Tasks has 2 event receivers.", page);
             Assert.Contains("<th scope=\"col\">ID</th><th scope=\"col\">Type</th><th scope=\"col\">Name</th><th scope=\"col\">Class</th><th scope=\"col\">Assembly</th><th scope=\"col\">Sequence No</th><th scope=\"col\">Synchronization</th><th scope=\"col\">Data</th>", page);
             Assert.Contains("<td>aaaaaaaa-0000-0000-0000-000000000001</td><td>ItemAdding</td><td>Validator</td><td>Receivers.Validator</td><td>Receivers</td><td>10000</td><td>Synchronous</td><td>strict</td>", page);
             Assert.Contains("<td>aaaaaaaa-0000-0000-0000-000000000002</td><td>ItemUpdated</td><td>Notifier</td><td>Receivers.Notifier</td><td>Receivers</td><td>9</td><td>Asynchronous</td><td>N/A</td>", page);
@@ -43,10 +43,10 @@ namespace SPEventReceiverListing
         [Fact]
         public void SaysSoWhenTheListHasNoReceivers()
         {
-            string page = Get(new SPList { Title = "Documents", EffectiveBasePermissions = SPBasePermissions.ManageLists });
+            string page = Get(new SPList { Title = "R&D Documents", EffectiveBasePermissions = SPBasePermissions.ManageLists });
 
             Assert.StartsWith("200 OK", page);
-            Assert.Contains("The list Documents has no event receivers.", page);
+            Assert.Contains("The list R&amp;D Documents has no event receivers.", page);
             Assert.DoesNotContain("<table", page);
         }
 
