@@ -170,16 +170,15 @@ namespace SPEventReceiverListing.Layouts.SPEventReceiversListing
             if (null != spList)
             {
                 SPEventReceiverDefinitionCollection spEventReceiverDefinitionCol = spList.EventReceivers;
-                // Despite its name this holds the count, which is both the test for emptiness and
-                // the total shown in the message.
-                int spEventReceiverDefinitionColIndex = spEventReceiverDefinitionCol.Count;
+                // The count is both the test for emptiness and the total shown in the message.
+                int spEventReceiverDefinitionColCount = spEventReceiverDefinitionCol.Count;
                 // The null test comes after Count has already been read, so a null collection
                 // would throw on the line above rather than reach the else branch.
-                if (spEventReceiverDefinitionCol != null && spEventReceiverDefinitionColIndex > 0)
+                if (spEventReceiverDefinitionCol != null && spEventReceiverDefinitionColCount > 0)
                 {
                     // MsgTotalEvents is formatted with the list title as {0} and the receiver
                     // count as {1}.
-                    lblCount.Text = string.Format(GetResourceValue("MsgTotalEvents"),System.Web.HttpUtility.HtmlEncode(spList.Title), spEventReceiverDefinitionColIndex);
+                    lblCount.Text = string.Format(GetResourceValue("MsgTotalEvents"),System.Web.HttpUtility.HtmlEncode(spList.Title), spEventReceiverDefinitionColCount);
                     
                     DataRow drEventDataRow = null;
 
